@@ -19,6 +19,7 @@ public class GameManagerAI : MonoBehaviour
     public bool birdsEyeView;
 
     float time;
+    bool gameOver;
 
     // Start is called before the first frame update
     void Start()
@@ -45,10 +46,10 @@ public class GameManagerAI : MonoBehaviour
         // Time.deltaTime read inside FixedUpdate gives the fixed step, so time counts seconds of
         // simulated play.
         time += Time.deltaTime;
-        if (time > 120)
+        // gameOver holds from the start of the game-over sequence until ResetGame, so each
+        // episode end starts the sequence once.
+        if (time > 120 && !gameOver)
         {
-            // This branch is taken on every step until ResetGame clears time 0.25 s later, so
-            // several coroutines can start and each adds a reward and ends the episode.
             StartCoroutine(RunGameOverSequnce(false));
         }
 
@@ -61,9 +62,8 @@ public class GameManagerAI : MonoBehaviour
             if (targetObjects[i].GetComponent<TargetMovement_Controller>().inContainmentArea)
                 t++;
         }
-        // Three contained targets count as a win whatever the herd size; like the timeout, this
-        // keeps firing each step until the delayed reset moves the targets.
-        if (t >= 3)
+        // Three contained targets count as a win whatever the herd size.
+        if (t >= 3 && !gameOver)
         {
             StartCoroutine(RunGameOverSequnce(true));
         }
@@ -84,6 +84,7 @@ public class GameManagerAI : MonoBehaviour
 
     IEnumerator RunGameOverSequnce(bool win)
     {
+        gameOver = true;
         // The 0.25 s wait lets the final state show before the reward is given and the targets are
         // moved.
         yield return new WaitForSeconds(0.25f);
@@ -104,6 +105,7 @@ public class GameManagerAI : MonoBehaviour
     public void ResetGame()
     {
         time = 0;
+        gameOver = false;
         for (int i = 0; i < targetObjects.Length; i++)
         {
             // Random.Range with int arguments returns ints, so x is a whole number from -25 to 24

@@ -29,7 +29,7 @@ public class TargetSelectorRL : MonoBehaviour
             float currentDistance = 0;
             for (int i = 0; i < targetObjects.Length; i++)
             {
-                if (targetObjects[i].GetComponent<TargetMovement_Controller>().inContainmentArea == false)
+                if (targetObjects[i].GetComponent<TargetMovement_ControllerRL>().inContainmentArea == false)
                 {
                     Vector3 difference = targetObjects[i].transform.position - containmentRegion.position;
                     // Strict greater from 0 picks the farthest animal, the earliest on ties.
@@ -45,7 +45,7 @@ public class TargetSelectorRL : MonoBehaviour
         else
         {
             // Drops the target once it is inside the area so the next step chooses again.
-            if (targetObjects[currentTargetNumber].GetComponent<TargetMovement_Controller>().inContainmentArea == true)
+            if (targetObjects[currentTargetNumber].GetComponent<TargetMovement_ControllerRL>().inContainmentArea == true)
             {
                 currentTargetNumber = -1;
             }

@@ -109,12 +109,12 @@ public class TwoPlayer_LevelOne_Director : MonoBehaviour
         {
             if (!trialOn)
             {
-                // Nothing raises this count, so it equals numberOfDogs only when there are no
-                // dogs.
+                // A player is ready once its dog's newtrial latch is set by Space or Fire1.
                 int playersReady = 0;
 
                 for (int i = 0; i < numberOfDogs; i++)
                 {
+                    if (dogs[i].GetComponent<PlayerController>().newtrial) playersReady++;
                 }
 
                 // Start times are reset every frame while waiting so waiting time is never
@@ -158,6 +158,7 @@ public class TwoPlayer_LevelOne_Director : MonoBehaviour
         for(int i = 0; i < dogs.Length; i++)
         {
             dogs[i].transform.position = dog_start_positions[i];
+            dogs[i].GetComponent<PlayerController>().newtrial = false;
         }
         targetGoal.SetActive(false);
 
@@ -257,8 +258,7 @@ public class TwoPlayer_LevelOne_Director : MonoBehaviour
         string doghead = "numberOfDogs,";
         for (int i = 0; i < numberOfDogs; i++)
         {
-            // Three columns per dog, but GetDataString writes none, so data rows have fewer fields
-            // than the header when dogs exist.
+            // Three columns per dog, matching the order written in GetDataString.
             doghead += "dog" + (i+1) + "_xpos,dog" + (i + 1) + "_zpos,dog" + (i+1) + "_touch,";
         }
         string animalhead = "numberOfAnimals, numActiveAnimals,";
@@ -285,6 +285,7 @@ public class TwoPlayer_LevelOne_Director : MonoBehaviour
         string doghead = numberOfDogs.ToString() + ",";
         for (int i = 0; i < numberOfDogs; i++)
         {
+            doghead += dogs[i].transform.position.x.ToString() + "," + dogs[i].transform.position.z.ToString() + "," + dogs[i].GetComponent<PlayerController>().newtrial.ToString() + ",";
         }
         string animalhead = numberOfAnimals.ToString() + "," + GetComponent<Herd_Functions>().NumberOfActiveAnimals().ToString() + ",";
         for (int i = 0; i < numberOfAnimals; i++)

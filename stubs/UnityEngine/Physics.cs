@@ -77,11 +77,13 @@ namespace UnityEngine
         {
             var found = new List<Collider>();
             foreach (Collider c in ActiveColliders())
-                if ((layerMask & (1 << c.gameObject.layer)) != 0
-                    && SphereOverlap(c, position, radius, out _, out _))
+                if ((layerMask & (1 << c.gameObject.layer)) != 0 && SphereDepth(c, position, radius, out _) > 0)
                     found.Add(c);
             return found.ToArray();
         }
+
+        /// <summary>Colliders closer than this are in contact, as with Unity's default contact offset.</summary>
+        const float ContactOffset = 0.01f;
 
         static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
@@ -117,10 +119,11 @@ namespace UnityEngine
                     Collider a = colliders[i], b = colliders[j];
                     Rigidbody ra = Dynamic(a), rb = Dynamic(b);
                     if (a.attachedRigidbody == null && b.attachedRigidbody == null) continue;
-                    if (!Overlap(a, b, out Vector3 normal, out float depth)) continue;
+                    float depth = Depth(a, b, out Vector3 normal);
+                    if (depth <= -ContactOffset) continue;
                     now.Add((a, b));
                     bool trigger = a.isTrigger || b.isTrigger;
-                    if (!trigger) Separate(ra, rb, normal, depth);
+                    if (!trigger && depth > 0) Separate(ra, rb, normal, depth);
                     bool stay = touching.Contains((a, b));
                     if (trigger)
                     {
@@ -173,39 +176,37 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Whether two colliders overlap; normal points from b towards a.</summary>
-        static bool Overlap(Collider a, Collider b, out Vector3 normal, out float depth)
+        /// <summary>How far two colliders overlap (negative: the gap); normal points from b towards a.</summary>
+        static float Depth(Collider a, Collider b, out Vector3 normal)
         {
-            if (b is SphereCollider sb)
-                return SphereOverlap(a, sb.WorldCenter, sb.WorldRadius, out normal, out depth) && Flip(ref normal);
             if (a is SphereCollider sa)
-                return SphereOverlap(b, sa.WorldCenter, sa.WorldRadius, out normal, out depth);
+                return SphereDepth(b, sa.WorldCenter, sa.WorldRadius, out normal);
+            if (b is SphereCollider sb)
+            {
+                float depth = SphereDepth(a, sb.WorldCenter, sb.WorldRadius, out normal);
+                normal = -normal;
+                return depth;
+            }
             BoxCollider ba = (BoxCollider)a, bb = (BoxCollider)b;
-            Vector3 d = ba.WorldCenter - bb.WorldCenter, overlap = ba.HalfExtents + bb.HalfExtents;
-            overlap = new Vector3(overlap.x - Math.Abs(d.x), overlap.y - Math.Abs(d.y), overlap.z - Math.Abs(d.z));
+            Vector3 d = ba.WorldCenter - bb.WorldCenter, reach = ba.HalfExtents + bb.HalfExtents;
+            var overlap = new Vector3(reach.x - Math.Abs(d.x), reach.y - Math.Abs(d.y), reach.z - Math.Abs(d.z));
             normal = Vector3.zero;
-            depth = Math.Min(overlap.x, Math.Min(overlap.y, overlap.z));
-            if (depth <= 0) return false;
-            if (depth == overlap.x) normal.x = Math.Sign(d.x) >= 0 ? 1 : -1;
-            else if (depth == overlap.y) normal.y = Math.Sign(d.y) >= 0 ? 1 : -1;
-            else normal.z = Math.Sign(d.z) >= 0 ? 1 : -1;
-            return true;
+            if (overlap.x <= overlap.y && overlap.x <= overlap.z) normal.x = d.x >= 0 ? 1 : -1;
+            else if (overlap.y <= overlap.z) normal.y = d.y >= 0 ? 1 : -1;
+            else normal.z = d.z >= 0 ? 1 : -1;
+            return Math.Min(overlap.x, Math.Min(overlap.y, overlap.z));
         }
 
-        static bool Flip(ref Vector3 normal) { normal = -normal; return true; }
-
-        /// <summary>Whether a sphere overlaps collider c; normal points from c towards the sphere.</summary>
-        static bool SphereOverlap(Collider c, Vector3 centre, float radius, out Vector3 normal, out float depth)
+        /// <summary>How far a sphere overlaps collider c (negative: the gap); normal points from c towards the sphere.</summary>
+        static float SphereDepth(Collider c, Vector3 centre, float radius, out Vector3 normal)
         {
             normal = Vector3.zero;
-            depth = 0;
             if (c is SphereCollider s)
             {
                 Vector3 d = centre - s.WorldCenter;
                 float distance = d.magnitude;
-                depth = radius + s.WorldRadius - distance;
                 normal = distance > 1e-6f ? d / distance : Vector3.up;
-                return depth > 0;
+                return radius + s.WorldRadius - distance;
             }
             var box = (BoxCollider)c;
             Vector3 h = box.HalfExtents, local = centre - box.WorldCenter;
@@ -214,16 +215,15 @@ namespace UnityEngine
             if (outside.sqrMagnitude > 1e-12f)
             {
                 float distance = outside.magnitude;
-                depth = radius - distance;
                 normal = outside / distance;
-                return depth > 0;
+                return radius - distance;
             }
-            // The centre is inside the box: leave by the nearest face.
+            // The centre is inside the box: it leaves by the nearest face.
             float dx = h.x - Math.Abs(local.x), dy = h.y - Math.Abs(local.y), dz = h.z - Math.Abs(local.z);
-            if (dx <= dy && dx <= dz) { normal.x = local.x >= 0 ? 1 : -1; depth = dx + radius; }
-            else if (dy <= dz) { normal.y = local.y >= 0 ? 1 : -1; depth = dy + radius; }
-            else { normal.z = local.z >= 0 ? 1 : -1; depth = dz + radius; }
-            return true;
+            if (dx <= dy && dx <= dz) { normal.x = local.x >= 0 ? 1 : -1; return dx + radius; }
+            if (dy <= dz) { normal.y = local.y >= 0 ? 1 : -1; return dy + radius; }
+            normal.z = local.z >= 0 ? 1 : -1;
+            return dz + radius;
         }
     }
 }
