@@ -164,7 +164,7 @@ namespace UnityEngine
         public static float timeSinceLevelLoad => (float)Engine.time;
     }
 
-    public enum KeyCode { None, A, D, S, W, Space, Escape }
+    public enum KeyCode { A, D, S, W, Space, Escape }
 
     /// <summary>Keys, buttons and axes are held by the example or a test; a key is "down" on the first step it is held.</summary>
     public static class Input

@@ -73,7 +73,6 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; private set; }
         public Transform transform => gameObject.transform;
-        public string tag => gameObject.tag;
 
         internal void Attach(GameObject owner)
         {
@@ -82,7 +81,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() where T : class => gameObject.GetComponent<T>();
-        public T[] GetComponentsInChildren<T>() where T : class => gameObject.GetComponentsInChildren<T>();
     }
 
     public class Transform : Component
@@ -124,11 +122,7 @@ namespace UnityEngine
             set => localRotation = parent == null ? value : Quaternion.Inverse(parent.rotation) * value;
         }
 
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
-        }
+        public Vector3 eulerAngles => rotation.eulerAngles;
 
         public Vector3 forward
         {

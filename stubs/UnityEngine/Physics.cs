@@ -31,10 +31,9 @@ namespace UnityEngine
     {
         public bool isTrigger;
         public bool enabled = true;
-        public Vector3 center;
 
         public Rigidbody attachedRigidbody => GetComponent<Rigidbody>();
-        internal Vector3 WorldCenter => transform.position + Vector3.Scale(transform.lossyScale, center);
+        internal Vector3 WorldCenter => transform.position;
     }
 
     public class SphereCollider : Collider
@@ -59,7 +58,6 @@ namespace UnityEngine
 
     public struct ContactPoint
     {
-        public Vector3 point;
         /// <summary>Points from the other collider towards the body that receives the message.</summary>
         public Vector3 normal;
     }
@@ -156,7 +154,7 @@ namespace UnityEngine
         }
 
         static Collision Hit(Collider other, Vector3 normal) =>
-            new Collision { collider = other, contacts = new[] { new ContactPoint { point = other.WorldCenter, normal = normal } } };
+            new Collision { collider = other, contacts = new[] { new ContactPoint { normal = normal } } };
 
         /// <summary>Pushes the bodies apart along normal (from b to a) and stops their motion into each other.</summary>
         static void Separate(Rigidbody a, Rigidbody b, Vector3 normal, float depth)
