@@ -142,7 +142,8 @@ public class JobTests : SceneTest
         for (int i = 0; i < 3; i++)
         {
             Vector3 p = Get<Transform>("Animal" + i).position;
-            Assert.True(Math.Abs(p.x) >= 7 || Math.Abs(p.z) >= 7);
+            Assert.True(Math.Abs(p.x) > 4 || Math.Abs(p.z) > 4);
+            Assert.False(Get<TargetMovement_ControllerRL>("Animal" + i).inContainmentArea);
             Assert.True(Get<TargetMovement_ControllerRL>("Animal" + i).active);
         }
         Assert.DoesNotContain("Exception", log.ToString());

@@ -118,7 +118,7 @@ namespace UnityEngine
                     Rigidbody ra = Dynamic(a), rb = Dynamic(b);
                     if (a.attachedRigidbody == null && b.attachedRigidbody == null) continue;
                     float depth = Depth(a, b, out Vector3 normal);
-                    if (depth <= -ContactOffset) continue;
+                    if (!(depth > -ContactOffset)) continue;
                     now.Add((a, b));
                     bool trigger = a.isTrigger || b.isTrigger;
                     if (!trigger && depth > 0) Separate(ra, rb, normal, depth);
