@@ -114,6 +114,17 @@ public class RuleTests : SceneTest
     }
 
     [Fact]
+    public void RemoteClientWithoutADriverStaysUnconnectedAndIdle()
+    {
+        Load("remote");
+        Engine.Play(0.1f);
+        Assert.Contains("Could not connect!!!", log.ToString());
+        Assert.False(Get<TCPConnection>("GameManager").socketReady);
+        Assert.False(Get<Herder_DMPController>("Herder").active);
+        Assert.False(File.Exists(Path.Combine(data, "SimData", "simData.csv")));
+    }
+
+    [Fact]
     public void RlAgentMovesByItsActionsFromTheHeuristicKeys()
     {
         Load("rl");
