@@ -115,13 +115,12 @@ namespace UnityEngine
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
-                    Rigidbody ra = Dynamic(a), rb = Dynamic(b);
                     if (a.attachedRigidbody == null && b.attachedRigidbody == null) continue;
                     float depth = Depth(a, b, out Vector3 normal);
                     if (!(depth > -ContactOffset)) continue;
                     now.Add((a, b));
                     bool trigger = a.isTrigger || b.isTrigger;
-                    if (!trigger && depth > 0) Separate(ra, rb, normal, depth);
+                    if (!trigger && depth > 0) Separate(Dynamic(a), Dynamic(b), normal, depth);
                     bool stay = touching.Contains((a, b));
                     if (trigger)
                     {
