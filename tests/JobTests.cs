@@ -112,19 +112,18 @@ public class JobTests : SceneTest
     }
 
     [Fact]
-    public void AiTimeoutGivesMinusOneOnceAndEndsOneEpisode()
+    public void AiHerderBringsAChasedAnimalInAndTheTimeoutGivesMinusOneOnce()
     {
         Load("ai");
+        Engine.Begin();
+        var layout = new[] { (12f, -12f), (-20f, 10f), (18f, 12f), (-16f, -10f) };
+        for (int i = 0; i < 4; i++) PlaceAtRest("Animal" + i, layout[i].Item1, layout[i].Item2);
+        Engine.Play(60f);
+        Assert.True(Get<TargetMovement_Controller>("Animal0").inContainmentArea);
+
         var agent = Get<TargetSelectorAI>("Herder");
-        Engine.Play(120f);
-        var rewards = new List<float>();
-        while (agent.CompletedEpisodes == 0 && Engine.time < 125)
-        {
-            rewards.Add(agent.GetCumulativeReward());
-            Engine.Play(0.02f);
-        }
-        float step = rewards[^1] - rewards[^2];
-        Assert.InRange(EndedReward(1) - (rewards[^1] + step), -1.01f, -0.99f);
+        Engine.Play(60f);
+        Assert.InRange(PlayToEpisodeEnd(agent, 5), -1.01f, -0.99f);
         Engine.Play(1f);
         Assert.Equal(1, agent.CompletedEpisodes);
     }

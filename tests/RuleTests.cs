@@ -125,6 +125,19 @@ public class RuleTests : SceneTest
     }
 
     [Fact]
+    public void AiWinNeedsThreeAnimalsAtRestInsideAndGivesPlusOneOnce()
+    {
+        Load("ai");
+        Engine.Begin();
+        for (int i = 0; i < 3; i++) PlaceAtRest("Animal" + i, 2 * i - 2, 0);
+        PlaceAtRest("Animal3", 20, 10);
+        var agent = Get<TargetSelectorAI>("Herder");
+        Assert.InRange(PlayToEpisodeEnd(agent, 1), 0.99f, 1.01f);
+        Engine.Play(1f);
+        Assert.Equal(1, agent.CompletedEpisodes);
+    }
+
+    [Fact]
     public void RlAgentMovesByItsActionsFromTheHeuristicKeys()
     {
         Load("rl");

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
+using Unity.MLAgents;
 using UnityEngine;
 using Xunit;
 
@@ -50,6 +52,23 @@ public abstract class SceneTest : IDisposable
     {
         Directory.CreateDirectory(Path.Combine(data, "iniData"));
         File.WriteAllText(Path.Combine(data, "iniData", "trials.csv"), "header\n" + string.Join("\n", rows));
+    }
+
+    /// <summary>
+    /// Plays step by step until the agent's first episode ends, for at most the given seconds, and
+    /// returns what the end gave beyond the reward of one more step like the last.
+    /// </summary>
+    protected float PlayToEpisodeEnd(Agent agent, float seconds)
+    {
+        var rewards = new List<float>();
+        double until = Engine.time + seconds;
+        while (agent.CompletedEpisodes == 0 && Engine.time < until)
+        {
+            rewards.Add(agent.GetCumulativeReward());
+            Engine.Play(0.02f);
+        }
+        float step = rewards[^1] - rewards[^2];
+        return EndedReward(1) - (rewards[^1] + step);
     }
 
     /// <summary>The cumulative reward that the agent's episode ended with, as the stand-in writes it out.</summary>
