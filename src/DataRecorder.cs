@@ -10,7 +10,7 @@ public class DataRecorder : MonoBehaviour
     string filePath;
     StreamWriter fs;
 
-    [SerializeField]
+    [System.NonSerialized]
     bool recordData;
 
     /// <summary>

@@ -109,8 +109,8 @@ public class GameManagerAI : MonoBehaviour
         for (int i = 0; i < targetObjects.Length; i++)
         {
             // Random.Range with int arguments returns ints, so x is a whole number from -25 to 24
-            // and z from -15 to 14; y keeps the world height but is written as a local coordinate.
-            targetObjects[i].transform.localPosition = new Vector3(Random.Range(-25, 25), targetObjects[i].position.y, Random.Range(-15, 15));
+            // and z from -15 to 14; y keeps the local height.
+            targetObjects[i].transform.localPosition = new Vector3(Random.Range(-25, 25), targetObjects[i].transform.localPosition.y, Random.Range(-15, 15));
             targetObjects[i].gameObject.GetComponent<TargetMovement_Controller>().active = true;
             // The area's trigger reports the move only at the next physics step, after the next
             // count of contained targets, so the old flag would end the new episode as well.

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using TMPro;
 using UnityEngine;
@@ -267,12 +268,12 @@ public class GameManager_ExpTwo : MonoBehaviour
     int[] Shuffle(int[] deck)
     {
 
-        // Each position is swapped with one from the whole deck, so every card stays in the deck
-        // once, but the orders are not all equally likely.
+        // Each position is swapped with one from itself to the end of the deck (Fisher-Yates), so
+        // every order is equally likely.
         for (int i = 0; i < deck.Length; i++)
         {
             int temp = deck[i];
-            int randomIndex = UnityEngine.Random.Range(0, deck.Length);
+            int randomIndex = UnityEngine.Random.Range(i, deck.Length);
             deck[i] = deck[randomIndex];
             deck[randomIndex] = temp;
         }
@@ -303,27 +304,27 @@ public class GameManager_ExpTwo : MonoBehaviour
     {
 
         //Player datastring
-        string xp = herderAgent.position.x.ToString();
-        string yp = herderAgent.position.y.ToString();
-        string zp = herderAgent.position.z.ToString();
+        string xp = herderAgent.position.x.ToString(CultureInfo.InvariantCulture);
+        string yp = herderAgent.position.y.ToString(CultureInfo.InvariantCulture);
+        string zp = herderAgent.position.z.ToString(CultureInfo.InvariantCulture);
         // Heading in radians measured from +x toward +z, range (-pi, pi]; facing +z gives about
         // 1.5708.
-        string pHeading = Mathf.Atan2(herderAgent.forward.z, herderAgent.forward.x).ToString();
+        string pHeading = Mathf.Atan2(herderAgent.forward.z, herderAgent.forward.x).ToString(CultureInfo.InvariantCulture);
         string playerPosString = xp + "," + yp + "," + zp + "," + pHeading + ",";
 
         //Target datastring
-        string xt = targetObject.position.x.ToString();
-        string yt = targetObject.position.y.ToString();
-        string zt = targetObject.position.z.ToString();
-        string tvx = targetObject.GetComponent<Rigidbody>().velocity.x.ToString();
-        string tvy = targetObject.GetComponent<Rigidbody>().velocity.y.ToString();
-        string tvz = targetObject.GetComponent<Rigidbody>().velocity.z.ToString();
+        string xt = targetObject.position.x.ToString(CultureInfo.InvariantCulture);
+        string yt = targetObject.position.y.ToString(CultureInfo.InvariantCulture);
+        string zt = targetObject.position.z.ToString(CultureInfo.InvariantCulture);
+        string tvx = targetObject.GetComponent<Rigidbody>().velocity.x.ToString(CultureInfo.InvariantCulture);
+        string tvy = targetObject.GetComponent<Rigidbody>().velocity.y.ToString(CultureInfo.InvariantCulture);
+        string tvz = targetObject.GetComponent<Rigidbody>().velocity.z.ToString(CultureInfo.InvariantCulture);
         string targetString = xt + "," + yt + "," + zt + "," + tvx + "," + tvy + "," + tvz + ",";
 
         //Containment area position datastring
-        string xc = containmentArea.localPosition.x.ToString();
-        string yc = containmentArea.localPosition.y.ToString();
-        string zc = containmentArea.localPosition.z.ToString();
+        string xc = containmentArea.localPosition.x.ToString(CultureInfo.InvariantCulture);
+        string yc = containmentArea.localPosition.y.ToString(CultureInfo.InvariantCulture);
+        string zc = containmentArea.localPosition.z.ToString(CultureInfo.InvariantCulture);
         string containmentString = xc + "," + yc + "," + zc + ",";
 
         //Player input datastring
@@ -331,14 +332,14 @@ public class GameManager_ExpTwo : MonoBehaviour
         string KeyA = Input.GetKey(KeyCode.A).ToString();
         string KeyS = Input.GetKey(KeyCode.S).ToString();
         string KeyD = Input.GetKey(KeyCode.D).ToString();
-        string playerInputString = KeyW + "," + KeyA + "," + KeyS + "," + KeyD + "," + Input.GetAxis("Mouse X").ToString() + ",";
+        string playerInputString = KeyW + "," + KeyA + "," + KeyS + "," + KeyD + "," + Input.GetAxis("Mouse X").ToString(CultureInfo.InvariantCulture) + ",";
 
         //Trial data
         bool targetInTeritory = targetObject.GetComponent<TargetMovement_Controller>().inContainmentArea;
         string inGoal = targetInTeritory.ToString();
         // Seconds since the scene loaded, not since the trial began; subtract the first row's
         // value to get time within the trial.
-        string time = Time.timeSinceLevelLoad.ToString();
+        string time = Time.timeSinceLevelLoad.ToString(CultureInfo.InvariantCulture);
         string trialDataString = inGoal + "," + time;
 
         return playerPosString + targetString + containmentString + playerInputString + trialDataString;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -123,7 +124,11 @@ public class GameManager_Simulation_old : MonoBehaviour {
 
         // Update positions for the herding agent and target object.
         if (useIniFileDate) {
-            // There is no bounds check, so a reset after the last entry of the trial list throws.
+            // After the last entry of the trial list the herder stops and no trial starts.
+            if (simulationNumber >= GetComponent<iniDataReader>().ini_Data.Count) {
+                herderAgent.gameObject.GetComponent<Herder_DMPController>().active = false;
+                return;
+            }
             SetTrialParameters(simulationNumber);
             simulationNumber++;
         } else {
@@ -145,11 +150,10 @@ public class GameManager_Simulation_old : MonoBehaviour {
             // create filename
             string fileName = "";
            
-            // Date and time parts have no zero padding, so different timestamps can produce the
-            // same file name.
+            // Date and time are zero-padded, down to milliseconds, so trials that start at
+            // different moments get different names.
             fileName = "trialIdentifier"+trial_identifier.ToString("00")+"_"+fileNameIDString+"_"+"Part_FWSimulation"+"_"+
-                        System.DateTime.Now.Year+System.DateTime.Now.Month+System.DateTime.Now.Day+"_"+
-                        System.DateTime.Now.Hour+System.DateTime.Now.Minute+System.DateTime.Now.Second;
+                        System.DateTime.Now.ToString("yyyyMMdd_HHmmssfff", CultureInfo.InvariantCulture);
             
             // create the csv file and intialize the stream writer
             GetComponent<DataRecorder>().InitializeDataRecording(fileName, csvDataFilePath + "/", fileHeader);
@@ -225,25 +229,25 @@ public class GameManager_Simulation_old : MonoBehaviour {
 
     // Load data
     string GetDataString() {
-        string data_P1 = herderAgent.position.x + "," + 
-                              herderAgent.position.y + "," + 
-                              herderAgent.position.z + "," + 
-                              (Mathf.Atan2(herderAgent.forward.z, herderAgent.forward.x)) + ",";
+        string data_P1 = herderAgent.position.x.ToString(CultureInfo.InvariantCulture) + "," + 
+                              herderAgent.position.y.ToString(CultureInfo.InvariantCulture) + "," + 
+                              herderAgent.position.z.ToString(CultureInfo.InvariantCulture) + "," + 
+                              (Mathf.Atan2(herderAgent.forward.z, herderAgent.forward.x)).ToString(CultureInfo.InvariantCulture) + ",";
 
-        string data_Target = targetObjects[0].position.x + "," + 
-                                  targetObjects[0].position.y + "," + 
-                                  targetObjects[0].position.z + "," +
-                                  targetObjects[0].GetComponent<Rigidbody>().velocity.x + "," +
-                                  targetObjects[0].GetComponent<Rigidbody>().velocity.y + "," + 
-                                  targetObjects[0].GetComponent<Rigidbody>().velocity.z + ",";
+        string data_Target = targetObjects[0].position.x.ToString(CultureInfo.InvariantCulture) + "," + 
+                                  targetObjects[0].position.y.ToString(CultureInfo.InvariantCulture) + "," + 
+                                  targetObjects[0].position.z.ToString(CultureInfo.InvariantCulture) + "," +
+                                  targetObjects[0].GetComponent<Rigidbody>().velocity.x.ToString(CultureInfo.InvariantCulture) + "," +
+                                  targetObjects[0].GetComponent<Rigidbody>().velocity.y.ToString(CultureInfo.InvariantCulture) + "," + 
+                                  targetObjects[0].GetComponent<Rigidbody>().velocity.z.ToString(CultureInfo.InvariantCulture) + ",";
 
         // This is the local position, not the world position.
-        string data_containmentArea = containmentArea.localPosition.x + "," + 
-                                       containmentArea.localPosition.y + "," + 
-                                       containmentArea.localPosition.z + ",";
+        string data_containmentArea = containmentArea.localPosition.x.ToString(CultureInfo.InvariantCulture) + "," + 
+                                       containmentArea.localPosition.y.ToString(CultureInfo.InvariantCulture) + "," + 
+                                       containmentArea.localPosition.z.ToString(CultureInfo.InvariantCulture) + ",";
 
         string data_other = targetObjects[0].GetComponent<TargetMovement_Controller>().inContainmentArea + "," +
-                            Time.timeSinceLevelLoad;
+                            Time.timeSinceLevelLoad.ToString(CultureInfo.InvariantCulture);
         return data_P1 + data_Target + data_containmentArea + data_other;
 
 

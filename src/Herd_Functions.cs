@@ -144,6 +144,8 @@ public class Herd_Functions : MonoBehaviour
                     // gravity off, so DisplayAllAnimals or DisplayAnimal must show them
                     // afterwards.
                     a.transform.position = rPos;
+                    // Moves the collider now, so the next animal's overlap check sees it here.
+                    Physics.SyncTransforms();
                     a.GetComponent<Rigidbody>().useGravity = false;
                     a.GetComponent<TargetMovement_Controller>().active = false;
                     posIsUnassigned = false;
@@ -155,8 +157,8 @@ public class Herd_Functions : MonoBehaviour
     }
 
     /// <summary>
-    /// Mean x and z over active animals only. For example, active animals at x = 1 and x = 3 give x
-    /// = 2. With no active animals, the float division gives NaN components.
+    /// Mean position over active animals only. For example, active animals at x = 1 and x = 3 give
+    /// x = 2. With no active animals, the float division gives NaN components.
     /// </summary>
     public Vector3 GetHerdCOM()
     {
@@ -167,7 +169,7 @@ public class Herd_Functions : MonoBehaviour
             if (a.GetComponent<TargetMovement_Controller>().active)
             {
                 Vector3 _animalPosition = a.GetComponent<Transform>().position;
-                _com = new Vector3(_com.x + _animalPosition.x, _animalPosition.y, _com.z + _animalPosition.z);
+                _com = new Vector3(_com.x + _animalPosition.x, _com.y + _animalPosition.y, _com.z + _animalPosition.z);
                 num_active++;
             }
         }

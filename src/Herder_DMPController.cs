@@ -89,7 +89,7 @@ public class Herder_DMPController : MonoBehaviour
             Vector3 tPOS = Vector3.zero;
             float Hrot = 0f;
 
-            for (int i = 0; i < trObstacles.Length - 1; i++)
+            for (int i = 0; i < trObstacles.Length; i++)
             {
                 tPOS = trObstacles[i].position - tr.position;
                 phiAngle = (float)(Math.PI / 180) * Vector3.SignedAngle(tPOS, transform.forward, Vector3.up);
@@ -101,15 +101,15 @@ public class Herder_DMPController : MonoBehaviour
             float G_angle = (float)(Math.PI / 180) * Vector3.SignedAngle(tPOS, transform.forward, Vector3.up);
             Hrot += ko * G_angle * Mathf.Exp(-c3_obs_G * Mathf.Abs(G_angle)) * Mathf.Exp(-c4_obs_G * tPOS.magnitude);
             
-            if (targetObjects.Length != 0)
+            // switching_function reads currentTargetObject, so the animals repel only while a
+            // target is set.
+            if (targetObjects.Length != 0 && currentTargetObject != null)
             {
                 {
                     for (int i = 0; i < targetObjects.Length; i++)
                     {
                         tPOS = targetObjects[i].position - tr.position;
                         phiAngle = (float)(Math.PI / 180) * Vector3.SignedAngle(tPOS, transform.forward, Vector3.up);
-                        // switching_function reads currentTargetObject, so it must be set whenever
-                        // the herd has animals.
                         Hrot += ko * phiAngle * Mathf.Exp(-c3 * Mathf.Abs(phiAngle)) * Mathf.Exp(-c4 * tPOS.magnitude) * switching_function();
                     }
                 }
@@ -129,7 +129,8 @@ public class Herder_DMPController : MonoBehaviour
     }
 
     /// <summary>
-    /// Only direct children are taken. The array is sized by childCount, so it is exactly filled.
+    /// Only active direct children are taken (GetComponentsInChildren skips inactive ones), and the
+    /// array is cut to the number found.
     /// </summary>
     private Transform[] getChildren(GameObject parent)
     {
@@ -145,6 +146,7 @@ public class Herder_DMPController : MonoBehaviour
                 count++;
             }
         }
+        Array.Resize(ref trPCO, count);
         
         return trPCO;
 

@@ -48,7 +48,7 @@ public class PlayerController_WarrenModel : MonoBehaviour
         Vector3 tPOS = Vector3.zero;
 
         
-        for (int i = 0; i < trObstacles.Length-1; i++)
+        for (int i = 0; i < trObstacles.Length; i++)
         {
             tPOS = trObstacles[i].position - tr.position;
             phiAngle = (float)(Math.PI / 180) * Vector3.SignedAngle(tPOS, transform.forward, Vector3.up);
@@ -68,7 +68,8 @@ public class PlayerController_WarrenModel : MonoBehaviour
     }
 
     /// <summary>
-    /// Only direct children are taken. The array is sized by childCount.
+    /// Only active direct children are taken (GetComponentsInChildren skips inactive ones), and the
+    /// array is cut to the number found.
     /// </summary>
     private Transform[] getChildren(GameObject parent)
     {
@@ -84,6 +85,7 @@ public class PlayerController_WarrenModel : MonoBehaviour
                 count++;
             }
         }
+        Array.Resize(ref trPCO, count);
 
         return trPCO;
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Text;
 
 /// <summary>
@@ -45,25 +46,25 @@ public class Simulator_Client : MonoBehaviour
 
                 // The field order is fixed: 0 trial ID; 1–2 herder x, z; 3–4 target x, z; 5 herder
                 // angle; 6 offSet; 7–14 b, kg, c1, c2, ko, c3, c4, c5; 15–16 c3_obs_G, c4_obs_G.
-                // Fewer than 17 fields throws IndexOutOfRangeException. float.Parse follows the
-                // current culture's decimal separator.
+                // Fewer than 17 fields throws IndexOutOfRangeException. The decimal point is a dot
+                // whatever the machine's culture.
                 ini_Data.trialID = Int32.Parse(strValues[0]);
-                ini_Data.herder_InitialXPos = float.Parse(strValues[1]);
-                ini_Data.herder_InitialZPos = float.Parse(strValues[2]);
-                ini_Data.target_InitialXPos = float.Parse(strValues[3]);
-                ini_Data.target_InitialZPos = float.Parse(strValues[4]);
-                ini_Data.herder_InitialOriAngle = float.Parse(strValues[5]);
-                ini_Data.offSet = float.Parse(strValues[6]);
-                ini_Data.b = float.Parse(strValues[7]);
-                ini_Data.kg = float.Parse(strValues[8]);
-                ini_Data.c1 = float.Parse(strValues[9]);
-                ini_Data.c2 = float.Parse(strValues[10]);
-                ini_Data.ko = float.Parse(strValues[11]);
-                ini_Data.c3 = float.Parse(strValues[12]);
-                ini_Data.c4 = float.Parse(strValues[13]);
-                ini_Data.c5 = float.Parse(strValues[14]);
-                ini_Data.c3_obs_G = float.Parse(strValues[15]);
-                ini_Data.c4_obs_G = float.Parse(strValues[16]);
+                ini_Data.herder_InitialXPos = float.Parse(strValues[1], CultureInfo.InvariantCulture);
+                ini_Data.herder_InitialZPos = float.Parse(strValues[2], CultureInfo.InvariantCulture);
+                ini_Data.target_InitialXPos = float.Parse(strValues[3], CultureInfo.InvariantCulture);
+                ini_Data.target_InitialZPos = float.Parse(strValues[4], CultureInfo.InvariantCulture);
+                ini_Data.herder_InitialOriAngle = float.Parse(strValues[5], CultureInfo.InvariantCulture);
+                ini_Data.offSet = float.Parse(strValues[6], CultureInfo.InvariantCulture);
+                ini_Data.b = float.Parse(strValues[7], CultureInfo.InvariantCulture);
+                ini_Data.kg = float.Parse(strValues[8], CultureInfo.InvariantCulture);
+                ini_Data.c1 = float.Parse(strValues[9], CultureInfo.InvariantCulture);
+                ini_Data.c2 = float.Parse(strValues[10], CultureInfo.InvariantCulture);
+                ini_Data.ko = float.Parse(strValues[11], CultureInfo.InvariantCulture);
+                ini_Data.c3 = float.Parse(strValues[12], CultureInfo.InvariantCulture);
+                ini_Data.c4 = float.Parse(strValues[13], CultureInfo.InvariantCulture);
+                ini_Data.c5 = float.Parse(strValues[14], CultureInfo.InvariantCulture);
+                ini_Data.c3_obs_G = float.Parse(strValues[15], CultureInfo.InvariantCulture);
+                ini_Data.c4_obs_G = float.Parse(strValues[16], CultureInfo.InvariantCulture);
 
                 // The reset runs only after every field is assigned, so it sees the new trial's
                 // values.

@@ -79,9 +79,9 @@ public class TargetSelectorAI : Agent
 
     int[] GetTargetOrder()
     {
-        // Indices are fixed at four, so the herd must hold exactly four rigidbodies for the sort
-        // to pair keys and indices.
-        int[] order = new int[] {0,1,2,3};
+        // One index per animal, so the sort pairs keys and indices whatever the herd size.
+        int[] order = new int[targetObjects.Length];
+        for (int i = 0; i < order.Length; i++) order[i] = i;
         // Sorts the index array by the distance keys, so order ends nearest-first.
         System.Array.Sort(GetTargetDistances(), order);
 

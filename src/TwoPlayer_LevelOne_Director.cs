@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -184,8 +185,8 @@ public class TwoPlayer_LevelOne_Director : MonoBehaviour
 
         trialNumber++;
 
-        // Date and time parts are not zero-padded, so different moments can give the same name.
-        string trialName = "LevelOne_Trial" + trialNumber.ToString() + "_" + System.DateTime.Now.Year.ToString() + System.DateTime.Now.Month.ToString() + System.DateTime.Now.Day.ToString() + "_" + System.DateTime.Now.Hour.ToString() + System.DateTime.Now.Minute.ToString() + System.DateTime.Now.Second.ToString();
+        // Date and time are zero-padded, so different moments give different names.
+        string trialName = "LevelOne_Trial" + trialNumber.ToString() + "_" + System.DateTime.Now.ToString("yyyyMMdd_HHmmss", CultureInfo.InvariantCulture);
         GetComponent<DataRecorder>().InitializeDataRecording(trialName, gameFilePath, fileHeader);
 
         instructionsText.SetActive(true);
@@ -285,18 +286,18 @@ public class TwoPlayer_LevelOne_Director : MonoBehaviour
         string doghead = numberOfDogs.ToString() + ",";
         for (int i = 0; i < numberOfDogs; i++)
         {
-            doghead += dogs[i].transform.position.x.ToString() + "," + dogs[i].transform.position.z.ToString() + "," + dogs[i].GetComponent<PlayerController>().newtrial.ToString() + ",";
+            doghead += dogs[i].transform.position.x.ToString(CultureInfo.InvariantCulture) + "," + dogs[i].transform.position.z.ToString(CultureInfo.InvariantCulture) + "," + dogs[i].GetComponent<PlayerController>().newtrial.ToString() + ",";
         }
         string animalhead = numberOfAnimals.ToString() + "," + GetComponent<Herd_Functions>().NumberOfActiveAnimals().ToString() + ",";
         for (int i = 0; i < numberOfAnimals; i++)
         {
-            animalhead +=  animals[i].transform.position.x.ToString() + "," + animals[i].transform.position.z.ToString() + "," + animals[i].GetComponent<Rigidbody>().velocity.x.ToString() + "," + animals[i].GetComponent<Rigidbody>().velocity.z.ToString() + "," + animals[i].GetComponent<TargetMovement_Controller>().active.ToString() + ",";
+            animalhead +=  animals[i].transform.position.x.ToString(CultureInfo.InvariantCulture) + "," + animals[i].transform.position.z.ToString(CultureInfo.InvariantCulture) + "," + animals[i].GetComponent<Rigidbody>().velocity.x.ToString(CultureInfo.InvariantCulture) + "," + animals[i].GetComponent<Rigidbody>().velocity.z.ToString(CultureInfo.InvariantCulture) + "," + animals[i].GetComponent<TargetMovement_Controller>().active.ToString() + ",";
 
         }
 
-        string targethead = targetGoal.transform.position.x.ToString() + "," + targetGoal.transform.position.z.ToString() + "," + currentTargetRegion.ToString() + "," + allAnimalsInGoal.ToString() + "," + numberOfTragetsCompleted.ToString() + ",";
+        string targethead = targetGoal.transform.position.x.ToString(CultureInfo.InvariantCulture) + "," + targetGoal.transform.position.z.ToString(CultureInfo.InvariantCulture) + "," + currentTargetRegion.ToString() + "," + allAnimalsInGoal.ToString() + "," + numberOfTragetsCompleted.ToString() + ",";
 
-        string winhead = numberOfWins.ToString() + "," + Time.timeSinceLevelLoad.ToString();
+        string winhead = numberOfWins.ToString() + "," + Time.timeSinceLevelLoad.ToString(CultureInfo.InvariantCulture);
 
 
         //Final Name:

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using System.IO;
 
@@ -26,53 +27,59 @@ public class iniDataReader : MonoBehaviour
             // Splits on newline only, so Windows line endings leave a trailing carriage return in
             // the last field.
             string[] stringlines = inifileContents.Split(new char[] { '\n' }[0]);
-            // Line 0 is a header and is skipped; a trailing empty line makes int.Parse throw,
-            // which aborts the whole read.
-            ini_Data = new List<iniData>(stringlines.Length - 1);
+            // Line 0 is a header and is skipped, and so are empty lines such as a trailing one.
+            // A bad row aborts the whole read, so ini_Data is set only once every row is parsed.
+            List<iniData> rows = new List<iniData>(stringlines.Length - 1);
             for (int i = 1; i < stringlines.Length; i++)
             {
+                if (stringlines[i].Trim() == "") continue;
                 iniData iniInfo = new iniData();
                 string[] dataline = stringlines[i].Split(new char[] { ',' });
-                // Each row needs at least 18 comma fields in this order, parsed with the current
-                // culture.
+                // Each row needs at least 18 comma fields in this order, with a dot as the decimal
+                // point whatever the machine's culture.
                 iniInfo.trialID = int.Parse(dataline[0]);
                 iniInfo.playerID = int.Parse(dataline[1]);
 
-                iniInfo.herder_InitialXPos = float.Parse(dataline[2]);
-                iniInfo.herder_InitialZPos = float.Parse(dataline[3]);
+                iniInfo.herder_InitialXPos = float.Parse(dataline[2], CultureInfo.InvariantCulture);
+                iniInfo.herder_InitialZPos = float.Parse(dataline[3], CultureInfo.InvariantCulture);
 
 
-                iniInfo.target_InitialXPos = float.Parse(dataline[4]);
-                iniInfo.target_InitialZPos = float.Parse(dataline[5]);
+                iniInfo.target_InitialXPos = float.Parse(dataline[4], CultureInfo.InvariantCulture);
+                iniInfo.target_InitialZPos = float.Parse(dataline[5], CultureInfo.InvariantCulture);
 
 
-                iniInfo.herder_InitialOriAngle = float.Parse(dataline[6]);
+                iniInfo.herder_InitialOriAngle = float.Parse(dataline[6], CultureInfo.InvariantCulture);
 
-                iniInfo.offSet = float.Parse(dataline[7]);
+                iniInfo.offSet = float.Parse(dataline[7], CultureInfo.InvariantCulture);
 
-                iniInfo.b = float.Parse(dataline[8]);
-                iniInfo.kg = float.Parse(dataline[9]);
-                iniInfo.c1 = float.Parse(dataline[10]);
-                iniInfo.c2 = float.Parse(dataline[11]);
-                iniInfo.ko = float.Parse(dataline[12]);
-                iniInfo.c3 = float.Parse(dataline[13]);
-                iniInfo.c4 = float.Parse(dataline[14]);
-                iniInfo.c5 = float.Parse(dataline[15]);
-                iniInfo.c3_obs_G = float.Parse(dataline[16]);
-                iniInfo.c4_obs_G = float.Parse(dataline[17]);
-
-
+                iniInfo.b = float.Parse(dataline[8], CultureInfo.InvariantCulture);
+                iniInfo.kg = float.Parse(dataline[9], CultureInfo.InvariantCulture);
+                iniInfo.c1 = float.Parse(dataline[10], CultureInfo.InvariantCulture);
+                iniInfo.c2 = float.Parse(dataline[11], CultureInfo.InvariantCulture);
+                iniInfo.ko = float.Parse(dataline[12], CultureInfo.InvariantCulture);
+                iniInfo.c3 = float.Parse(dataline[13], CultureInfo.InvariantCulture);
+                iniInfo.c4 = float.Parse(dataline[14], CultureInfo.InvariantCulture);
+                iniInfo.c5 = float.Parse(dataline[15], CultureInfo.InvariantCulture);
+                iniInfo.c3_obs_G = float.Parse(dataline[16], CultureInfo.InvariantCulture);
+                iniInfo.c4_obs_G = float.Parse(dataline[17], CultureInfo.InvariantCulture);
 
 
-                ini_Data.Add(iniInfo);
+
+
+                rows.Add(iniInfo);
             }
+            ini_Data = rows;
 
             Debug.Log("ini data Read - num lines read: " + ini_Data.Count);
 
         }
-        catch
+        catch (IOException)
         {
             Debug.Log("!! ini file could not be read/found !!");
+        }
+        catch (System.Exception e)
+        {
+            Debug.Log("!! ini file has a row that could not be parsed: " + e.Message + " !!");
         }
     }
 

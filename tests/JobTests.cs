@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -27,7 +28,9 @@ public class JobTests : SceneTest
         for (int trial = 1; trial <= 25; trial++)
         {
             string file = Assert.Single(Directory.GetFiles(csv, $"FWHerding_Part42_trialOrderNumber{trial:00}_*"));
-            Assert.StartsWith("P1xpos,", File.ReadLines(file).First());
+            string[] rows = File.ReadAllLines(file);
+            Assert.StartsWith("P1xpos,", rows[0]);
+            Assert.Equal(rows[0].Split(',').Length, rows[^1].Split(',').Length);
             identifiers.Add(int.Parse(Regex.Match(file, @"trialIdentifier(\d\d)").Groups[1].Value));
             Assert.True(Get<TargetMovement_Controller>("Target").active);
             Assert.False(Scenes.Find("GameOverPanel").activeSelf);
@@ -51,9 +54,12 @@ public class JobTests : SceneTest
         Engine.Begin();
         var dmp = Get<Herder_DMPController>("Herder");
         Assert.Equal(11f, dmp.kg);
+        Assert.Equal(6.5f, dmp.offSet);
         Assert.True(Get<Transform>("Herder").position == new Vector3(-20, 1, 0));
         Engine.Play(1f);
         string first = Assert.Single(Directory.GetFiles(Path.Combine(data, "OutData", "CSV")));
+        string[] firstRows = File.ReadAllLines(first);
+        Assert.Equal(firstRows[0].Split(',').Length, firstRows[^1].Split(',').Length);
 
         Get<Transform>("Herder").position = new Vector3(30, 1, -20);
         PlaceAtRest("Target", 0, 0);
@@ -63,6 +69,14 @@ public class JobTests : SceneTest
         int rows = File.ReadAllLines(first).Length;
         Engine.Play(1f);
         Assert.Equal(rows, File.ReadAllLines(first).Length);
+        Assert.Equal(2, Directory.GetFiles(Path.Combine(data, "OutData", "CSV")).Length);
+
+        // After the last row the herder stops and no trial starts.
+        Get<Transform>("Herder").position = new Vector3(30, 1, -20);
+        PlaceAtRest("Target", 0, 0);
+        Engine.Play(0.1f);
+        Assert.False(dmp.active);
+        Assert.DoesNotContain("OutOfRange", log.ToString());
         Assert.Equal(2, Directory.GetFiles(Path.Combine(data, "OutData", "CSV")).Length);
     }
 
@@ -76,6 +90,13 @@ public class JobTests : SceneTest
         Assert.True(Get<Transform>("Herder").position == new Vector3(5, 1, -7));
         Assert.True(Get<Transform>("Herder").forward == Vector3.forward);
         Assert.True(Get<Transform>("Target").position == new Vector3(12, 0.5f, 3));
+
+        // A second trial that starts within the same second gets a file of its own.
+        Thread.Sleep(10);
+        Get<Transform>("Herder").position = new Vector3(30, 1, -20);
+        PlaceAtRest("Target", 0, 0);
+        Engine.Play(0.1f);
+        Assert.Equal(2, Directory.GetFiles(Path.Combine(data, "OutData", "CSV")).Length);
     }
 
     [Fact]
@@ -93,6 +114,7 @@ public class JobTests : SceneTest
             Thread.Sleep(200);
             Engine.Play(0.1f);
             Assert.True(Get<Transform>("Target").position == new Vector3(-10, 0.5f, -8));
+            Assert.Equal(6.5f, Get<Herder_DMPController>("Herder").offSet);
             Assert.False(stream.DataAvailable);
 
             PlaceAtRest("Target", 0, 0);
@@ -102,7 +124,7 @@ public class JobTests : SceneTest
             Assert.Equal("done", Encoding.UTF8.GetString(answer, 0, stream.Read(answer)));
             string[] rows = File.ReadAllLines(Path.Combine(data, "SimData", "simData.csv"));
             Assert.StartsWith("P1xpos,", rows[0]);
-            Assert.InRange(float.Parse(rows[1].Split(',')[0]), 29.9f, 30.1f);
+            Assert.InRange(float.Parse(rows[1].Split(',')[0], CultureInfo.InvariantCulture), 29.9f, 30.1f);
             Assert.EndsWith(",True," + rows[^1].Split(',')[^1], rows[^1]);
         }
         finally
@@ -190,16 +212,33 @@ public class JobTests : SceneTest
     }
 
     [Fact]
-    public void WarrenWalkerReachesItsGoal()
+    public void WarrenWalkerReachesItsGoalAroundTheLastObstacle()
     {
         Load("warren");
-        float nearest = float.MaxValue;
+        Assert.InRange(Walk().goal, 0, 0.5f);
+
+        // Only the last active obstacle stands on the straight way, and an inactive one follows it.
+        Load("warren");
+        Scenes.Find("Obstacle1").transform.position = new Vector3(100, 1, 100);
+        Scenes.Find("Obstacle2").transform.position = new Vector3(100, 1, -100);
+        Scenes.Find("Obstacle3").transform.position = new Vector3(1, 1, -1);
+        AddInactiveObstacle();
+        var (goal, obstacle) = Walk();
+        Assert.InRange(goal, 0, 0.5f);
+        Assert.True(obstacle > 0.5f);
+    }
+
+    /// <summary>The walker's nearest approach to its goal and to Obstacle3 in 40 s.</summary>
+    static (float goal, float obstacle) Walk()
+    {
+        float goal = float.MaxValue, obstacle = float.MaxValue;
         for (int i = 0; i < 80; i++)
         {
             Engine.Play(0.5f);
-            nearest = Math.Min(nearest, Vector3.Distance(Get<Transform>("Walker").position, Get<Transform>("Goal").position));
+            goal = Math.Min(goal, Vector3.Distance(Get<Transform>("Walker").position, Get<Transform>("Goal").position));
+            obstacle = Math.Min(obstacle, Vector3.Distance(Get<Transform>("Walker").position, Get<Transform>("Obstacle3").position));
         }
-        Assert.InRange(nearest, 0, 0.5f);
+        return (goal, obstacle);
     }
 
     [Fact]

@@ -9,7 +9,7 @@ public class RuleTests : SceneTest
     const string Row = "1,1,-20,0,-10,8,0,6.5,1,45,1,1,198,1.25,0.05,0.8,0.3,0.2";
 
     [Fact]
-    public void IniDataReaderKeepsNothingWithoutAFileAndStopsAtABadRow()
+    public void IniDataReaderKeepsNothingWithoutAFileOrWithABadRowAndSkipsATrailingNewline()
     {
         Load("simulation");
         Engine.Begin();
@@ -18,8 +18,13 @@ public class RuleTests : SceneTest
         Load("simulation");
         WriteTrials(Row, "2,1,15,-15,-12,6,1.57,6.5,1,45,1,1,198,1.25,0.05,0.8,0.3", Row);
         Engine.Begin();
-        var rows = Get<iniDataReader>("GameManager").ini_Data;
-        Assert.Equal(-10f, Assert.Single(rows).target_InitialXPos);
+        Assert.Null(Get<iniDataReader>("GameManager").ini_Data);
+        Assert.Contains("row that could not be parsed", log.ToString());
+
+        Load("simulation");
+        WriteTrials(Row, Row, "");
+        Engine.Begin();
+        Assert.Equal(2, Get<iniDataReader>("GameManager").ini_Data.Count);
     }
 
     [Fact]
@@ -96,12 +101,13 @@ public class RuleTests : SceneTest
         PlaceAtRest("Target2", 0, 0);
         Engine.Play(0.04f);
         Assert.Null(dmp.currentTargetObject);
+        Assert.DoesNotContain("Exception in Herder_DMPController", log.ToString());
         Engine.Play(0.02f);
         Assert.Same(Get<Transform>("Target"), dmp.currentTargetObject);
     }
 
     [Fact]
-    public void DmpHerderTurnsTowardItsGoalAndItsCameraFollows()
+    public void DmpHerderTurnsTowardItsGoalAroundTheLastObstacleAndItsCameraFollows()
     {
         Load("simulation");
         WriteTrials("1,1,-20,0,-10,-15,1.5708,6.5,1,45,1,1,198,1.25,0.05,0.8,0.3,0.2");
@@ -111,6 +117,22 @@ public class RuleTests : SceneTest
         Engine.Play(0.5f);
         Assert.InRange(Vector3.Angle(herder.forward, target.position - herder.position), 0, 60);
         Assert.NotEqual(0f, Get<Transform>("HerderCamera").localRotation.y);
+
+        // The last active obstacle stands just off the way to the goal, and an inactive one
+        // follows it.
+        Load("simulation");
+        WriteTrials("1,1,-20,0,10,0,0,6.5,1,45,1,1,198,1.25,0.05,0.8,0.3,0.2");
+        Transform obstacle = Scenes.Find("Obstacle2").transform;
+        obstacle.position = new Vector3(-16, 1, 0.3f);
+        AddInactiveObstacle();
+        Engine.Begin();
+        float nearest = float.MaxValue;
+        for (int i = 0; i < 40; i++)
+        {
+            Engine.Play(0.1f);
+            nearest = Math.Min(nearest, Vector3.Distance(Get<Transform>("Herder").position, obstacle.position));
+        }
+        Assert.True(nearest > 0.7f);
     }
 
     [Fact]

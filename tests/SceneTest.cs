@@ -11,8 +11,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Plays a scene built as the example builds it, fast, with its files in a temporary data folder
-/// and what it writes out kept in log.
+/// Plays a scene built as the example builds it, fast, with its files in a temporary data folder,
+/// what it writes out kept in log, and a culture that writes a decimal comma, as many machines do.
 /// </summary>
 public abstract class SceneTest : IDisposable
 {
@@ -22,7 +22,10 @@ public abstract class SceneTest : IDisposable
 
     protected void Load(string scene)
     {
-        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        var decimalComma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        decimalComma.NumberFormat.NumberDecimalSeparator = ",";
+        decimalComma.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo.CurrentCulture = decimalComma;
         Scenes.Build(scene);
         Application.dataPath = data;
         Time.timeScale = 1e6f;
@@ -45,6 +48,14 @@ public abstract class SceneTest : IDisposable
         Rigidbody body = Get<Rigidbody>(name);
         body.position = new Vector3(x, body.position.y, z);
         body.velocity = Vector3.zero;
+    }
+
+    /// <summary>Adds an inactive child obstacle after the others.</summary>
+    protected static void AddInactiveObstacle()
+    {
+        var hidden = new GameObject("InactiveObstacle");
+        hidden.transform.SetParent(Scenes.Find("Obstacles").transform);
+        hidden.SetActive(false);
     }
 
     /// <summary>The trial list of the simulation scene, a header and these rows.</summary>

@@ -52,7 +52,7 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>This object's components of type T, then its descendants' depth first.</summary>
+        /// <summary>This object's components of type T, then its active descendants' depth first.</summary>
         public T[] GetComponentsInChildren<T>() where T : class
         {
             var found = new List<T>();
@@ -65,7 +65,7 @@ namespace UnityEngine
             foreach (Component c in components)
                 if (c is T t) found.Add(t);
             foreach (Transform child in transform.children)
-                child.gameObject.Collect(found);
+                if (child.gameObject.activeSelf) child.gameObject.Collect(found);
         }
     }
 

@@ -80,6 +80,9 @@ namespace UnityEngine
             return found.ToArray();
         }
 
+        /// <summary>Colliders here always stand where their transforms are, so there is nothing to sync.</summary>
+        public static void SyncTransforms() { }
+
         /// <summary>Colliders closer than this are in contact, as with Unity's default contact offset.</summary>
         const float ContactOffset = 0.01f;
 
