@@ -32,5 +32,5 @@ with socket.create_server(("127.0.0.1", port)) as server:
             with open(f"{data}/SimData/simData.csv") as f:
                 rows = f.read().splitlines()
             last = dict(zip(rows[0].split(","), rows[-1].split(",")))
-            print(f"driver: run {line.split(',')[0]} done after {last['trialtime']} s: {len(rows) - 1} rows,"
+            print(f"driver: run {line.split(',')[0]} done at {last['trialtime']} s of game time: {len(rows) - 1} rows,"
                   f" target at ({last['Targetxpos']}, {last['Targetzpos']}), contained {last['targetcontained']}", flush=True)

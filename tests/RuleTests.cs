@@ -127,12 +127,13 @@ public class RuleTests : SceneTest
         AddInactiveObstacle();
         Engine.Begin();
         float nearest = float.MaxValue;
-        for (int i = 0; i < 40; i++)
+        for (int i = 0; i < 60; i++)
         {
             Engine.Play(0.1f);
             nearest = Math.Min(nearest, Vector3.Distance(Get<Transform>("Herder").position, obstacle.position));
         }
         Assert.True(nearest > 0.7f);
+        Assert.True(Get<Transform>("Herder").position.x > obstacle.position.x + 1);
     }
 
     [Fact]
