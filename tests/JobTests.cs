@@ -61,9 +61,7 @@ public class JobTests : SceneTest
         string[] firstRows = File.ReadAllLines(first);
         Assert.Equal(firstRows[0].Split(',').Length, firstRows[^1].Split(',').Length);
 
-        Get<Transform>("Herder").position = new Vector3(30, 1, -20);
-        PlaceAtRest("Target", 0, 0);
-        Engine.Play(0.1f);
+        ContainTheSimulationTarget();
         Assert.Equal(22f, dmp.kg);
         Assert.Equal(2, Get<GameManager_Simulation>("GameManager").trial_identifier);
         int rows = File.ReadAllLines(first).Length;
@@ -72,9 +70,7 @@ public class JobTests : SceneTest
         Assert.Equal(2, Directory.GetFiles(Path.Combine(data, "OutData", "CSV")).Length);
 
         // After the last row the herder stops and no trial starts.
-        Get<Transform>("Herder").position = new Vector3(30, 1, -20);
-        PlaceAtRest("Target", 0, 0);
-        Engine.Play(0.1f);
+        ContainTheSimulationTarget();
         Assert.False(dmp.active);
         Assert.DoesNotContain("OutOfRange", log.ToString());
         Assert.Equal(2, Directory.GetFiles(Path.Combine(data, "OutData", "CSV")).Length);
@@ -93,10 +89,16 @@ public class JobTests : SceneTest
 
         // A second trial that starts within the same second gets a file of its own.
         Thread.Sleep(10);
+        ContainTheSimulationTarget();
+        Assert.Equal(2, Directory.GetFiles(Path.Combine(data, "OutData", "CSV")).Length);
+    }
+
+    /// <summary>Moves the herder away and rests the target inside the area, so the trial ends.</summary>
+    static void ContainTheSimulationTarget()
+    {
         Get<Transform>("Herder").position = new Vector3(30, 1, -20);
         PlaceAtRest("Target", 0, 0);
         Engine.Play(0.1f);
-        Assert.Equal(2, Directory.GetFiles(Path.Combine(data, "OutData", "CSV")).Length);
     }
 
     [Fact]
