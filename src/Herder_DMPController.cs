@@ -83,7 +83,7 @@ public class Herder_DMPController : MonoBehaviour
             // With no target, gLoc keeps its last value; initially that is the origin.
             Vector3 head = gLoc - tr.position;
             // SignedAngle returns degrees; the exponential terms expect radians.
-            float tAngle = (float)(Math.PI / 180) * Vector3.SignedAngle(head, transform.forward, Vector3.up);
+            float tAngle = Mathf.Deg2Rad * Vector3.SignedAngle(head, transform.forward, Vector3.up);
 
             float phiAngle = 0;
             Vector3 tPOS = Vector3.zero;
@@ -92,13 +92,13 @@ public class Herder_DMPController : MonoBehaviour
             for (int i = 0; i < trObstacles.Length; i++)
             {
                 tPOS = trObstacles[i].position - tr.position;
-                phiAngle = (float)(Math.PI / 180) * Vector3.SignedAngle(tPOS, transform.forward, Vector3.up);
+                phiAngle = Mathf.Deg2Rad * Vector3.SignedAngle(tPOS, transform.forward, Vector3.up);
                 Hrot += ko * phiAngle * Mathf.Exp(-c3_obs * Mathf.Abs(phiAngle)) * Mathf.Exp(-c4_obs * tPOS.magnitude);
             }
             // The world origin acts as one more repeller, with its own gains c3_obs_G and
             // c4_obs_G.
             tPOS = -tr.position;
-            float G_angle = (float)(Math.PI / 180) * Vector3.SignedAngle(tPOS, transform.forward, Vector3.up);
+            float G_angle = Mathf.Deg2Rad * Vector3.SignedAngle(tPOS, transform.forward, Vector3.up);
             Hrot += ko * G_angle * Mathf.Exp(-c3_obs_G * Mathf.Abs(G_angle)) * Mathf.Exp(-c4_obs_G * tPOS.magnitude);
             
             // switching_function reads currentTargetObject, so the animals repel only while a
@@ -109,7 +109,7 @@ public class Herder_DMPController : MonoBehaviour
                     for (int i = 0; i < targetObjects.Length; i++)
                     {
                         tPOS = targetObjects[i].position - tr.position;
-                        phiAngle = (float)(Math.PI / 180) * Vector3.SignedAngle(tPOS, transform.forward, Vector3.up);
+                        phiAngle = Mathf.Deg2Rad * Vector3.SignedAngle(tPOS, transform.forward, Vector3.up);
                         Hrot += ko * phiAngle * Mathf.Exp(-c3 * Mathf.Abs(phiAngle)) * Mathf.Exp(-c4 * tPOS.magnitude) * switching_function();
                     }
                 }

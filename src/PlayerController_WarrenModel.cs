@@ -41,7 +41,7 @@ public class PlayerController_WarrenModel : MonoBehaviour
 
         Vector3 head = targetObject.position - tr.position;
         // SignedAngle returns degrees, converted here to radians.
-        float tAngle = (float)(Math.PI / 180) * Vector3.SignedAngle(head, transform.forward, Vector3.up);
+        float tAngle = Mathf.Deg2Rad * Vector3.SignedAngle(head, transform.forward, Vector3.up);
 
         float Hrot = 0f;
         float phiAngle = 0;
@@ -51,7 +51,7 @@ public class PlayerController_WarrenModel : MonoBehaviour
         for (int i = 0; i < trObstacles.Length; i++)
         {
             tPOS = trObstacles[i].position - tr.position;
-            phiAngle = (float)(Math.PI / 180) * Vector3.SignedAngle(tPOS, transform.forward, Vector3.up);
+            phiAngle = Mathf.Deg2Rad * Vector3.SignedAngle(tPOS, transform.forward, Vector3.up);
             // Repulsion per obstacle peaks at phi = 1/c3 rad, about 8.8° for c3 = 6.5. It decays
             // exponentially with distance at rate c4.
             Hrot += ko * phiAngle * Mathf.Exp(-c3 * Mathf.Abs(phiAngle)) * Mathf.Exp(-c4 * tPOS.magnitude);
