@@ -160,8 +160,7 @@ public class Herder_DMPController : MonoBehaviour
 
     float sigmoid(float x)
     {
-        float sigmoid = 1 / (1 + Mathf.Exp(-x));
-        return sigmoid;
+        return 1 / (1 + Mathf.Exp(-x));
     }
     /// <summary>
     /// The weight is 1 - sigmoid(5 - |angle|), with the angle in degrees between target and herder
@@ -169,14 +168,8 @@ public class Herder_DMPController : MonoBehaviour
     /// </summary>
     float switching_function()
     {
-        float r_distance = tr.position.magnitude;
-        float r_loc = gLoc.magnitude;
-        Vector3 head = currentTargetObject.position - tr.position;
-        float headAngle = Vector3.SignedAngle(head, this.transform.forward, Vector3.up);
         float tgtAngle = Vector3.SignedAngle(currentTargetObject.position, tr.position, Vector3.up);
         float sigmoidV = 5.0f;
-        float returnV = 1.0f - sigmoid(sigmoidV - Mathf.Abs(tgtAngle));
-        
-        return returnV;
+        return 1.0f - sigmoid(sigmoidV - Mathf.Abs(tgtAngle));
     }
 }

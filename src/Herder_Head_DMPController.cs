@@ -35,7 +35,6 @@ public class Herder_Head_DMPController : MonoBehaviour
 
         aDx = accX * Time.deltaTime;
 
-        Vector3 head_vel = Vector3.up * aDx;
         Quaternion playerCamRotation = Quaternion.Euler(new Vector3(0f, aDx, 0f));
         Debug.Log(playerCamRotation);
         // This replaces the camera's local rotation, so aDx acts as an absolute yaw in degrees
