@@ -35,7 +35,7 @@ public class Herder_RLAgent : Agent
     public override void OnActionReceived(ActionBuffers actionBuffers)
     {
         // currentTargetNumber is never changed here, so only animal 0 is tracked.
-        float distanceTurtleToTarget = Vector3.Distance(targetObjects[currentTargetNumber].transform.localPosition, containmentRegion.localPosition);
+        float distanceTargetToContainment = Vector3.Distance(targetObjects[currentTargetNumber].transform.localPosition, containmentRegion.localPosition);
         if (targetObjects[currentTargetNumber].GetComponent<TargetMovement_ControllerRL>().inContainmentArea)
         {
             // Containment ends the episode with +1. OnEpisodeBegin then resets the game.
@@ -46,13 +46,13 @@ public class Herder_RLAgent : Agent
         {
             // A step that brings the target closer earns a net +0.00067; any other step costs
             // -0.00033. The stored distance starts at 0, so the first step is never rewarded.
-            if (distanceTurtleToTarget < currentTargetDistanceToContainment)
+            if (distanceTargetToContainment < currentTargetDistanceToContainment)
             {
                 AddReward(0.001f);
             }            
             AddReward(-0.00033f);
         }
-        currentTargetDistanceToContainment = distanceTurtleToTarget;
+        currentTargetDistanceToContainment = distanceTargetToContainment;
 
 
         // There are three discrete branches, each with values 0 to 2, where 0 means no action.
