@@ -283,25 +283,25 @@ public class TwoPlayer_LevelOne_Director : MonoBehaviour
     string GetDataString()
     {
         //Number of Dogs
-        string doghead = numberOfDogs.ToString() + ",";
+        string dogData = numberOfDogs.ToString() + ",";
         for (int i = 0; i < numberOfDogs; i++)
         {
-            doghead += dogs[i].transform.position.x.ToString(CultureInfo.InvariantCulture) + "," + dogs[i].transform.position.z.ToString(CultureInfo.InvariantCulture) + "," + dogs[i].GetComponent<PlayerController>().newtrial.ToString() + ",";
+            dogData += dogs[i].transform.position.x.ToString(CultureInfo.InvariantCulture) + "," + dogs[i].transform.position.z.ToString(CultureInfo.InvariantCulture) + "," + dogs[i].GetComponent<PlayerController>().newtrial.ToString() + ",";
         }
-        string animalhead = numberOfAnimals.ToString() + "," + GetComponent<Herd_Functions>().NumberOfActiveAnimals().ToString() + ",";
+        string animalData = numberOfAnimals.ToString() + "," + GetComponent<Herd_Functions>().NumberOfActiveAnimals().ToString() + ",";
         for (int i = 0; i < numberOfAnimals; i++)
         {
-            animalhead +=  animals[i].transform.position.x.ToString(CultureInfo.InvariantCulture) + "," + animals[i].transform.position.z.ToString(CultureInfo.InvariantCulture) + "," + animals[i].GetComponent<Rigidbody>().velocity.x.ToString(CultureInfo.InvariantCulture) + "," + animals[i].GetComponent<Rigidbody>().velocity.z.ToString(CultureInfo.InvariantCulture) + "," + animals[i].GetComponent<TargetMovement_Controller>().active.ToString() + ",";
+            animalData +=  animals[i].transform.position.x.ToString(CultureInfo.InvariantCulture) + "," + animals[i].transform.position.z.ToString(CultureInfo.InvariantCulture) + "," + animals[i].GetComponent<Rigidbody>().velocity.x.ToString(CultureInfo.InvariantCulture) + "," + animals[i].GetComponent<Rigidbody>().velocity.z.ToString(CultureInfo.InvariantCulture) + "," + animals[i].GetComponent<TargetMovement_Controller>().active.ToString() + ",";
 
         }
 
-        string targethead = targetGoal.transform.position.x.ToString(CultureInfo.InvariantCulture) + "," + targetGoal.transform.position.z.ToString(CultureInfo.InvariantCulture) + "," + currentTargetRegion.ToString() + "," + allAnimalsInGoal.ToString() + "," + numberOfTragetsCompleted.ToString() + ",";
+        string targetData = targetGoal.transform.position.x.ToString(CultureInfo.InvariantCulture) + "," + targetGoal.transform.position.z.ToString(CultureInfo.InvariantCulture) + "," + currentTargetRegion.ToString() + "," + allAnimalsInGoal.ToString() + "," + numberOfTragetsCompleted.ToString() + ",";
 
-        string winhead = numberOfWins.ToString() + "," + Time.timeSinceLevelLoad.ToString(CultureInfo.InvariantCulture);
+        string winData = numberOfWins.ToString() + "," + Time.timeSinceLevelLoad.ToString(CultureInfo.InvariantCulture);
 
 
-        //Final Name:
-        return doghead + animalhead + targethead + winhead;
+        //Final Row:
+        return dogData + animalData + targetData + winData;
     }
 
     IEnumerator TrialComplete(bool trialstatus)
