@@ -50,7 +50,7 @@ public class GameManagerAI : MonoBehaviour
         // episode end starts the sequence once.
         if (time > 120 && !gameOver)
         {
-            StartCoroutine(RunGameOverSequnce(false));
+            StartCoroutine(RunGameOverSequence(false));
         }
 
 
@@ -65,7 +65,7 @@ public class GameManagerAI : MonoBehaviour
         // Three contained targets count as a win whatever the herd size.
         if (t >= 3 && !gameOver)
         {
-            StartCoroutine(RunGameOverSequnce(true));
+            StartCoroutine(RunGameOverSequence(true));
         }
 
         if (birdsEyeView)
@@ -82,7 +82,7 @@ public class GameManagerAI : MonoBehaviour
         }
     }
 
-    IEnumerator RunGameOverSequnce(bool win)
+    IEnumerator RunGameOverSequence(bool win)
     {
         gameOver = true;
         // The 0.25 s wait lets the final state show before the reward is given and the targets are

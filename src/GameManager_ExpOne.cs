@@ -155,7 +155,7 @@ public class GameManager_ExpOne : MonoBehaviour
         InstructionsPanel.SetActive(true);
     }
 
-    IEnumerator RunGameOverSequnce()
+    IEnumerator RunGameOverSequence()
     {
         // No code in this class starts this coroutine.
         gameOn = false;

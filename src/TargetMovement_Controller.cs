@@ -45,17 +45,17 @@ public class TargetMovement_Controller: MonoBehaviour
             movementForce = fenceRepulsiveForce;
 
             //Repell from herder:
-            Vector3 displacementtFromHerder = transform.position - herder.transform.position;
+            Vector3 displacementFromHerder = transform.position - herder.transform.position;
             // Flattened so the herder's height never adds a vertical push.
-            displacementtFromHerder.y = 0;
+            displacementFromHerder.y = 0;
             Vector3 repulsiveVector = Vector3.zero;
 
-            if (displacementtFromHerder.magnitude < repulsionDistance)
+            if (displacementFromHerder.magnitude < repulsionDistance)
             {
                 // Strength grows as the herder gets closer: with repulsionDistance 10, a herder 2
                 // away gives a unit vector times 5, then times repulsionFactor 20 gives 100 before
                 // clamping.
-                repulsiveVector += displacementtFromHerder.normalized * (repulsionDistance / displacementtFromHerder.magnitude);
+                repulsiveVector += displacementFromHerder.normalized * (repulsionDistance / displacementFromHerder.magnitude);
                 movementForce = movementForce + repulsiveVector * repulsionFactor;
             }
             // The force is capped at maxRepellForce, so the 100 in the example becomes 30, then

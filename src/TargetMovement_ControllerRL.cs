@@ -38,15 +38,15 @@ public class TargetMovement_ControllerRL : MonoBehaviour
             movementForce = fenceRepulsiveForce;
 
             //Repell from herder:
-            Vector3 displacementtFromHerder = transform.localPosition - herder.transform.localPosition;
-            displacementtFromHerder.y = 0;
+            Vector3 displacementFromHerder = transform.localPosition - herder.transform.localPosition;
+            displacementFromHerder.y = 0;
             Vector3 repulsiveVector = Vector3.zero;
 
-            if (displacementtFromHerder.magnitude < repulsionDistance)
+            if (displacementFromHerder.magnitude < repulsionDistance)
             {
                 // Push is inversely proportional to distance: with repulsionDistance 8, a herder 4
                 // away doubles the unit vector before repulsionFactor.
-                repulsiveVector += displacementtFromHerder.normalized * (repulsionDistance / displacementtFromHerder.magnitude);
+                repulsiveVector += displacementFromHerder.normalized * (repulsionDistance / displacementFromHerder.magnitude);
                 movementForce = movementForce + repulsiveVector * repulsionFactor;
             }
             AddForce(maxRepellForce);

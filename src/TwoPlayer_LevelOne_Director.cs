@@ -36,7 +36,7 @@ public class TwoPlayer_LevelOne_Director : MonoBehaviour
     [SerializeField] Rigidbody[] animals;
 
     public GameObject targetGoal;
-    int numberOfTragetsCompleted;
+    int numberOfTargetsCompleted;
     bool allAnimalsInGoal;
 
     public GameObject instructionsText, trialSuccessText, trialFailedText, levelCompleteText;
@@ -295,7 +295,7 @@ public class TwoPlayer_LevelOne_Director : MonoBehaviour
 
         }
 
-        string targetData = targetGoal.transform.position.x.ToString(CultureInfo.InvariantCulture) + "," + targetGoal.transform.position.z.ToString(CultureInfo.InvariantCulture) + "," + currentTargetRegion.ToString() + "," + allAnimalsInGoal.ToString() + "," + numberOfTragetsCompleted.ToString() + ",";
+        string targetData = targetGoal.transform.position.x.ToString(CultureInfo.InvariantCulture) + "," + targetGoal.transform.position.z.ToString(CultureInfo.InvariantCulture) + "," + currentTargetRegion.ToString() + "," + allAnimalsInGoal.ToString() + "," + numberOfTargetsCompleted.ToString() + ",";
 
         string winData = numberOfWins.ToString() + "," + Time.timeSinceLevelLoad.ToString(CultureInfo.InvariantCulture);
 
