@@ -114,7 +114,7 @@ public class GameManager_Simulation : MonoBehaviour {
         {
             //Change to Robot Camera
             birdsEyeCamera.enabled = false;
-            herderCamera.enabled = true;;
+            herderCamera.enabled = true;
             birdsEyeView = false;
         }
 

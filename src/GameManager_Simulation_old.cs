@@ -95,7 +95,7 @@ public class GameManager_Simulation_old : MonoBehaviour {
         {
             //Change to Robot Camera
             birdsEyeCamera.enabled = false;
-            herderCamera.enabled = true;;
+            herderCamera.enabled = true;
             birdsEyeView = false;
         }
 
