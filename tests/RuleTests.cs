@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules and error paths that the jobs rest on.</summary>
+/// <summary>The rules and error paths that the scenes rest on.</summary>
 public class RuleTests : SceneTest
 {
     const string Row = "1,1,-20,0,-10,8,0,6.5,1,45,1,1,198,1.25,0.05,0.8,0.3,0.2";

@@ -11,8 +11,8 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-/// <summary>One test per job of the design, each from its scene as the example starts it.</summary>
-public class JobTests : SceneTest
+/// <summary>One test for each part of the project, each from its scene as the example builds and starts it.</summary>
+public class ExampleSceneTests : SceneTest
 {
     const string Gains = "6.5,1,45,1,1,198,1.25,0.05,0.8,0.3,0.2";
 
