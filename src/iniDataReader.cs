@@ -26,7 +26,7 @@ public class iniDataReader : MonoBehaviour
             print(inifileContents);
             // Splits on newline only, so Windows line endings leave a trailing carriage return in
             // the last field.
-            string[] stringlines = inifileContents.Split(new char[] { '\n' }[0]);
+            string[] stringlines = inifileContents.Split('\n');
             // Line 0 is a header and is skipped, and so are empty lines such as a trailing one.
             // A bad row aborts the whole read, so ini_Data is set only once every row is parsed.
             List<iniData> rows = new List<iniData>(stringlines.Length - 1);
