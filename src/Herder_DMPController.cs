@@ -135,24 +135,24 @@ public class Herder_DMPController : MonoBehaviour
     private Transform[] getChildren(GameObject parent)
     {
         Transform[] trParentsChildren = parent.GetComponentsInChildren<Transform>();
-        Transform[] trPCO = new Transform[parent.transform.childCount];
+        Transform[] trChildren = new Transform[parent.transform.childCount];
 
         int count = 0;
         foreach (Transform t in trParentsChildren)
         {
             if (t.parent == parent.transform)
             {
-                trPCO[count] = t;
+                trChildren[count] = t;
                 count++;
             }
         }
-        Array.Resize(ref trPCO, count);
+        Array.Resize(ref trChildren, count);
         
-        return trPCO;
+        return trChildren;
 
     }
 
-    internal static float p(float x)
+    internal static float heaviside(float x)
     {
         if (x > 0.0f) return 1.0f;
         else return 0.0f;

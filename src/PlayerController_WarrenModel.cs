@@ -74,20 +74,20 @@ public class PlayerController_WarrenModel : MonoBehaviour
     private Transform[] getChildren(GameObject parent)
     {
         Transform[] trParentsChildren = parent.GetComponentsInChildren<Transform>();
-        Transform[] trPCO = new Transform[parent.transform.childCount];
+        Transform[] trChildren = new Transform[parent.transform.childCount];
 
         int count = 0;
         foreach (Transform t in trParentsChildren)
         {
             if (t.parent == parent.transform)
             {
-                trPCO[count] = t;
+                trChildren[count] = t;
                 count++;
             }
         }
-        Array.Resize(ref trPCO, count);
+        Array.Resize(ref trChildren, count);
 
-        return trPCO;
+        return trChildren;
 
     }
 }
